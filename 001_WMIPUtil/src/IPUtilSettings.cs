@@ -252,6 +252,14 @@ namespace WMIPUtil
             }
         }
 
+        public static string UpgradeCheckURL
+        {
+            get
+            {
+                return GetStringDefault( "UpgradeCheckURL", "http://tools.example/UpgradeCheck/UpgradeCheck.asmx" );
+            }
+        }
+
         public static bool EULAAccepted
         {
             get
@@ -291,7 +299,7 @@ namespace WMIPUtil
             try
             {
                 WMIPUtil.localhost.UpgradeCheckService upsvc = new WMIPUtil.localhost.UpgradeCheckService();
-                upsvc.Url = "http://tools.example/UpgradeCheck/UpgradeCheck.asmx";
+                upsvc.Url = UpgradeCheckURL;
                 WMIPUtil.localhost.UpgradeResponse response = upsvc.UpgradeCheck( "Contoso IP Utility", CurrentVersion, CalvoZo.WindowsMobile.Utilities.Environment.DeviceID );
                 UpgradeChecked = true;
                 Cursor.Current = Cursors.Default;

@@ -226,7 +226,7 @@ namespace WMIPUtil
                         minTime = Math.Min( minTime, r.RoundTripTime );
                         maxTime = Math.Max( maxTime, r.RoundTripTime );
                         result = string.Format( "RTT={0} TTL={1}", r.RoundTripTime, r.TimeToLive );
-                        if ( r.Status != PingStatus.Success ) 
+                        if ( r.Status != PingStatus.IP_SUCCESS ) 
                         {
                             result = string.Format( "{0} {1}", result, r.Status );
                         }

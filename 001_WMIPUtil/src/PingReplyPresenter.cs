@@ -79,7 +79,7 @@ namespace WMIPUtil
 				myIP.Text = myReply.Address.ToString();
 				myRTT.Text = myReply.RoundTripTime.ToString();
 				myTTL.Text = myReply.TimeToLive.ToString();
-				if (myReply.Status != PingStatus.Success)
+				if (myReply.Status != PingStatus.IP_SUCCESS)
 				{
 					myStatus.Text = "Status=" + myReply.Status.ToString();
 				}

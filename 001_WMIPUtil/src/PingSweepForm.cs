@@ -254,7 +254,7 @@ namespace WMIPUtil
 									// Success.
 									success++;
 									msg = string.Format("RTT={0} TTL={1}", reply.RoundTripTime, reply.TimeToLive);
-									if (reply.Status != PingStatus.Success)
+									if (reply.Status != PingStatus.IP_SUCCESS)
 									{
 										msg = string.Format("{0} {1}", msg, reply.Status);
 									}

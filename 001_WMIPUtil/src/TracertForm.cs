@@ -74,7 +74,7 @@ namespace WMIPUtil
                 RouteOutput = string.Format("{0} RTT={1} TTL={2}", reply.Address, reply.RoundTripTime, reply.TimeToLive);
                 // Status codes other than success and 11013 are appended to the line; 11013 is
                 // left out like success.
-                if (reply.Status != PingStatus.Success && (int)reply.Status != 11013)
+                if (reply.Status != PingStatus.IP_SUCCESS && (int)reply.Status != 11013)
                 {
                     RouteOutput = string.Format("{0} {1}", RouteOutput, reply.Status);
                 }

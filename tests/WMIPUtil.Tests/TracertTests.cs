@@ -1,0 +1,54 @@
+using System.Linq;
+using System.Windows.Forms;
+using WindowlessControls.CommonControls;
+using Xunit;
+
+namespace WMIPUtil.Tests
+{
+    public class TracertTests
+    {
+        static void OnTraceScreen(System.Action<TracertForm> body)
+        {
+            Ui.Run(() =>
+            {
+                TracertForm form = new TracertForm();
+                form.Show();
+                body(form);
+            });
+        }
+
+        [Fact]
+        public void TracesHopByHopWithTheirNames()
+        {
+            OnTraceScreen(form =>
+            {
+                Ui.Field<DropdownTextControl>(form, "myHostNameDropdown").Text = "10.78.0.2";
+                Ui.Field<CheckBoxControl>(form, "myResolveCheckBox").Checked = true;
+                Ui.Click(form, "Trace Route");
+                Ui.Until(() => Ui.Log(form, "myTracertLogger").Last() == "Trace Route Complete");
+                string[] log = Ui.Log(form, "myTracertLogger");
+                Assert.Equal("Trace Routing 10.78.0.2", log[0]);
+                Assert.Matches(@"^1 \(rtr\.ipu\.test\) 10\.77\.0\.1 RTT=\d+ TTL=64$", log[1]);
+                Assert.Matches(@"^2 \(dst\.ipu\.test\) 10\.78\.0\.2 RTT=\d+ TTL=63$", log[2]);
+                Assert.Equal(4, log.Length);
+                Assert.True(IPUtilSettings.TraceResolveNames);
+            });
+        }
+
+        [Fact]
+        public void StopsAtMaxHopsAndRejectsAValueOutOfRange()
+        {
+            OnTraceScreen(form =>
+            {
+                Ui.Field<DropdownTextControl>(form, "myHostNameDropdown").Text = "10.78.0.2";
+                NumericUpDownControl maxHops = Ui.Field<NumericUpDownControl>(form, "myMaxHopsTextBox");
+                maxHops.Value = 0;
+                Assert.Equal(new[] { "The Max Hops must be between 1 and 4096." }, Ui.Click(form, "Trace Route"));
+                maxHops.Value = 1;
+                Ui.Click(form, "Trace Route");
+                Ui.Until(() => Ui.Log(form, "myTracertLogger").Last() == "Trace Route Complete");
+                Assert.Equal(3, Ui.Log(form, "myTracertLogger").Length);
+            });
+        }
+    }
+}

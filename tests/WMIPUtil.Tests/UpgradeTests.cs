@@ -1,0 +1,108 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using WMIPUtil.localhost;
+using Xunit;
+
+namespace WMIPUtil.Tests
+{
+    /// <summary>
+    /// The upgrade service's replacement from stubs/, on a free loopback port, offering the given
+    /// version; the settings point UpgradeCheckURL at it.
+    /// </summary>
+    sealed class UpgradeStub : IDisposable
+    {
+        public const string Download = "http://127.0.0.1:9/WMIPUtil.cab";
+        readonly Process myProcess;
+        public readonly string Url;
+
+        public UpgradeStub(string latestVersion)
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpgradeCheck.exe");
+            ProcessStartInfo info = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} {2} {3}", exe, port, latestVersion, Download));
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            myProcess = Process.Start(info);
+            myProcess.StandardOutput.ReadLine();
+            Url = string.Format("http://127.0.0.1:{0}/UpgradeCheck.asmx", port);
+            Ui.Set("UpgradeCheckURL", Url);
+        }
+
+        public void Dispose()
+        {
+            myProcess.Kill();
+            myProcess.WaitForExit();
+        }
+    }
+
+    public class UpgradeTests
+    {
+        static UpgradeResponse Check(string latest, string current)
+        {
+            using (UpgradeStub stub = new UpgradeStub(latest))
+            {
+                UpgradeCheckService service = new UpgradeCheckService();
+                service.Url = stub.Url;
+                return service.UpgradeCheck("Contoso IP Utility", current, "device");
+            }
+        }
+
+        [Fact]
+        public void ServiceAnswersANewerVersionWithItsUrlAndTheSameVersionWithNull()
+        {
+            UpgradeResponse response = Check("1.2.0.0", "1.1.9.9");
+            Assert.Equal(UpgradeStub.Download, response.Url);
+            Assert.Equal("1.2.0.0", response.UpgradeVersion);
+            Assert.Null(Check("1.2.0.0", "1.2.0.0"));
+        }
+
+        static string About(string latest, DialogResult answer)
+        {
+            string message = null;
+            Ui.Run(() =>
+            {
+                UpgradeStub stub = latest == null ? null : new UpgradeStub(latest);
+                try
+                {
+                    AboutForm about = new AboutForm();
+                    about.Show();
+                    WindowlessControls.CommonControls.HyperlinkButton link = Ui.Field<WindowlessControls.CommonControls.HyperlinkButton>(about, "myUpgradeButton");
+                    message = Ui.Drive(() => link.PerformClick(), answer).Single();
+                }
+                finally
+                {
+                    if (stub != null) stub.Dispose();
+                }
+            });
+            return message;
+        }
+
+        [Fact]
+        public void AboutUpgradeOffersANewerVersionAndOpensItsUrl()
+        {
+            Assert.StartsWith("There is an application upgrade available", About("9.0.0.0", DialogResult.Yes));
+            Assert.Equal(UpgradeStub.Download, File.ReadAllText(Ui.Opened).Trim());
+        }
+
+        [Fact]
+        public void AboutUpgradeSaysWhenThereIsNoUpgrade()
+        {
+            Assert.StartsWith("There is no upgrade available", About(IPUtilSettings.CurrentVersion, DialogResult.OK));
+        }
+
+        [Fact]
+        public void AboutUpgradeWithoutTheServiceSaysSoAndLogsTheError()
+        {
+            Assert.Contains("was unable to check for upgrades", About(null, DialogResult.OK));
+            Assert.Contains("Recoverable error while upgrade checking.", File.ReadAllText(IPUtilLogger.LogFilePath));
+        }
+    }
+}
