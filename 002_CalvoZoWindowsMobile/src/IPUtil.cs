@@ -139,8 +139,8 @@ namespace CalvoZo.WindowsMobile
             // and are parsed by hand.
             FieldInfo field = e.ObjectBeingDeserialized.GetType().GetField(e.Element.Name);
             IPAddress[] address = DeserializeIPAddresses(e.Element.InnerText);
-            // Adapter is a struct, so SetValue on ObjectBeingDeserialized writes into the boxed
-            // copy the serializer holds, not into a local copy.
+            // Adapter is a class, so SetValue on ObjectBeingDeserialized writes into the very
+            // object the serializer fills (on a struct, Mono's XmlSerializer would lose the value).
             field.SetValue(e.ObjectBeingDeserialized, address);
         }
 
@@ -183,9 +183,9 @@ namespace CalvoZo.WindowsMobile
 
     #endregion
 
-    #region Adapter Struct
+    #region Adapter Class
 
-    public struct Adapter
+    public class Adapter
     {
         public ConnectionType Type;
         public string Name;
