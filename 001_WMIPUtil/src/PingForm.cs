@@ -9,6 +9,7 @@ using System.Threading;
 using CalvoZo.WindowsMobile;
 using CalvoZo.WindowsMobile.Utilities;
 using WindowlessControls;
+using HorizontalAlignment = WindowlessControls.HorizontalAlignment;
 using WindowlessControls.CommonControls;
 
 namespace WMIPUtil

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Net;
 using System.Windows.Forms;
 using WindowlessControls;
+using HorizontalAlignment = WindowlessControls.HorizontalAlignment;
 using CalvoZo.WindowsMobile.Utilities;
 using CalvoZo.WindowsMobile;
 using System.Reflection;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using WindowlessControls;
+using HorizontalAlignment = WindowlessControls.HorizontalAlignment;
 using CalvoZo.WindowsMobile.Utilities;
 
 namespace WMIPUtil

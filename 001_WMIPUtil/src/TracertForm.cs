@@ -8,6 +8,7 @@ using System.Reflection;
 using CalvoZo.WindowsMobile.Utilities;
 using CalvoZo.WindowsMobile;
 using WindowlessControls;
+using HorizontalAlignment = WindowlessControls.HorizontalAlignment;
 using WindowlessControls.CommonControls;
 
 

@@ -75,7 +75,8 @@ namespace WMIPUtil.Tests
                     AboutForm about = new AboutForm();
                     about.Show();
                     WindowlessControls.CommonControls.HyperlinkButton link = Ui.Field<WindowlessControls.CommonControls.HyperlinkButton>(about, "myUpgradeButton");
-                    message = Ui.Drive(() => link.PerformClick(), answer).Single();
+                    MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0);
+                    message = Ui.Drive(() => typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(link, new object[] { click }), answer).Single();
                 }
                 finally
                 {
@@ -89,6 +90,7 @@ namespace WMIPUtil.Tests
         public void AboutUpgradeOffersANewerVersionAndOpensItsUrl()
         {
             Assert.StartsWith("There is an application upgrade available", About("9.0.0.0", DialogResult.Yes));
+            Ui.Until(() => File.Exists(Ui.Opened));
             Assert.Equal(UpgradeStub.Download, File.ReadAllText(Ui.Opened).Trim());
         }
 
