@@ -68,7 +68,7 @@ namespace WMIPUtil.Tests
                         done.Set();
                     }
                 });
-                done.WaitOne();
+                if (!done.WaitOne(TimeSpan.FromMinutes(2))) throw new TimeoutException();
             }
             if (error != null) throw new TargetInvocationException(error);
         }
