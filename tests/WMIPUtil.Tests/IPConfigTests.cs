@@ -10,21 +10,12 @@ namespace WMIPUtil.Tests
     /// </summary>
     public class IPConfigTests
     {
-        static void OnMainScreen(System.Action<IPConfigForm, ComboBox> body)
-        {
-            Ui.Run(() =>
-            {
-                IPConfigForm form = new IPConfigForm();
-                form.Show();
-                body(form, Ui.Field<ComboBox>(form, "myAdaptersComboBox"));
-            });
-        }
-
         [Fact]
         public void ListsEveryAdapterAndLogsTheConfiguration()
         {
-            OnMainScreen((form, adapters) =>
+            Ui.OnScreen<IPConfigForm>(form =>
             {
+                ComboBox adapters = Ui.Field<ComboBox>(form, "myAdaptersComboBox");
                 File.WriteAllText(IPUtilLogger.LogFilePath, "");
                 Ui.Click(form, "Refresh");
                 Assert.Contains("lo", adapters.Items.Cast<string>());
@@ -39,8 +30,9 @@ namespace WMIPUtil.Tests
         [Fact]
         public void RenewAllReportsEachAdapterAndKeepsTheChosenOne()
         {
-            OnMainScreen((form, adapters) =>
+            Ui.OnScreen<IPConfigForm>(form =>
             {
+                ComboBox adapters = Ui.Field<ComboBox>(form, "myAdaptersComboBox");
                 int ipu0 = adapters.Items.IndexOf("ipu0");
                 adapters.SelectedIndex = ipu0;
                 var messages = Ui.Click(form, "Renew All IPs");
@@ -53,7 +45,7 @@ namespace WMIPUtil.Tests
         [Fact]
         public void SpeedTestOpensItsSetting()
         {
-            OnMainScreen((form, adapters) =>
+            Ui.OnScreen<IPConfigForm>(form =>
             {
                 Ui.Click(form, "Speed Test");
                 Ui.Until(() => File.Exists(Ui.Opened));
@@ -64,7 +56,7 @@ namespace WMIPUtil.Tests
         [Fact]
         public void OpenLogOpensACopyOfTheLogInTheTempFolder()
         {
-            OnMainScreen((form, adapters) =>
+            Ui.OnScreen<IPConfigForm>(form =>
             {
                 Ui.Click(form, "Open Log");
                 Ui.Until(() => File.Exists(Ui.Opened));

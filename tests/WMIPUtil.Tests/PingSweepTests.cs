@@ -9,14 +9,11 @@ namespace WMIPUtil.Tests
     {
         static void OnSweepScreen(string start, string end, System.Action<PingSweepForm> body)
         {
-            Ui.Run(() =>
+            Ui.OnScreen(body, () =>
             {
                 IPUtilSettings.DefaultPingSweepStart = start;
                 IPUtilSettings.DefaultPingSweepEnd = end;
                 IPUtilSettings.PingSweepTimeout = 300;
-                PingSweepForm form = new PingSweepForm();
-                form.Show();
-                body(form);
             });
         }
 
@@ -39,7 +36,8 @@ namespace WMIPUtil.Tests
         [Fact]
         public void StopStopsARunningSweep()
         {
-            OnSweepScreen("127.0.0.1", "127.0.254.254", form =>
+            // Nobody answers there, so each ping waits out its timeout.
+            OnSweepScreen("10.78.0.3", "10.78.0.254", form =>
             {
                 Ui.Click(form, "Ping Sweep");
                 Ui.Until(() => Ui.Log(form, "mySweepLogger").Length > 2);

@@ -7,20 +7,10 @@ namespace WMIPUtil.Tests
 {
     public class PingTests
     {
-        static void OnPingScreen(System.Action<PingForm> body)
-        {
-            Ui.Run(() =>
-            {
-                PingForm form = new PingForm();
-                form.Show();
-                body(form);
-            });
-        }
-
         [Fact]
         public void PingsLogsEachReplyAndRemembersTheHostAndValues()
         {
-            OnPingScreen(form =>
+            Ui.OnScreen<PingForm>(form =>
             {
                 Ui.Field<DropdownTextControl>(form, "myHostNameDropdown").Text = "rtr.ipu.test";
                 Ui.Field<NumericUpDownControl>(form, "myCountTextBox").Value = 2;
@@ -39,7 +29,7 @@ namespace WMIPUtil.Tests
         [Fact]
         public void StopStopsARunningPing()
         {
-            OnPingScreen(form =>
+            Ui.OnScreen<PingForm>(form =>
             {
                 Ui.Field<NumericUpDownControl>(form, "myCountTextBox").Value = 100;
                 Ui.Field<NumericUpDownControl>(form, "myDelayTextBox").Value = 1;
@@ -53,7 +43,7 @@ namespace WMIPUtil.Tests
         [Fact]
         public void AnUnresolvableHostOrAValueOutOfRangeStartsNothing()
         {
-            OnPingScreen(form =>
+            Ui.OnScreen<PingForm>(form =>
             {
                 Ui.Field<DropdownTextControl>(form, "myHostNameDropdown").Text = "nowhere.ipu.test";
                 Assert.Equal(new[] { "Unable to resolve host name." }, Ui.Click(form, "Ping"));

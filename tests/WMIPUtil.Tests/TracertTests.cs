@@ -7,20 +7,10 @@ namespace WMIPUtil.Tests
 {
     public class TracertTests
     {
-        static void OnTraceScreen(System.Action<TracertForm> body)
-        {
-            Ui.Run(() =>
-            {
-                TracertForm form = new TracertForm();
-                form.Show();
-                body(form);
-            });
-        }
-
         [Fact]
         public void TracesHopByHopWithTheirNames()
         {
-            OnTraceScreen(form =>
+            Ui.OnScreen<TracertForm>(form =>
             {
                 Ui.Field<DropdownTextControl>(form, "myHostNameDropdown").Text = "10.78.0.2";
                 Ui.Field<CheckBoxControl>(form, "myResolveCheckBox").Checked = true;
@@ -38,7 +28,7 @@ namespace WMIPUtil.Tests
         [Fact]
         public void StopsAtMaxHopsAndRejectsAValueOutOfRange()
         {
-            OnTraceScreen(form =>
+            Ui.OnScreen<TracertForm>(form =>
             {
                 Ui.Field<DropdownTextControl>(form, "myHostNameDropdown").Text = "10.78.0.2";
                 NumericUpDownControl maxHops = Ui.Field<NumericUpDownControl>(form, "myMaxHopsTextBox");

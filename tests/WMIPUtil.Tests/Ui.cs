@@ -73,6 +73,20 @@ namespace WMIPUtil.Tests
             if (error != null) throw new TargetInvocationException(error);
         }
 
+        /// <summary>
+        /// Runs the test body with a new screen of the given kind shown.
+        /// </summary>
+        public static void OnScreen<T>(Action<T> body, Action setup = null) where T : Form, new()
+        {
+            Run(() =>
+            {
+                if (setup != null) setup();
+                T form = new T();
+                form.Show();
+                body(form);
+            });
+        }
+
         public static void Set(string name, string value)
         {
             Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\EM\IPUtil").SetValue(name, value);
