@@ -38,36 +38,17 @@ static class Program
 
     static void Handle(HttpListenerContext ctx, Version latest, string url)
     {
-        HttpListenerRequest req = ctx.Request;
-        string action = (req.Headers["SOAPAction"] ?? "").Trim('"');
-        XmlElement call = null;
-        if (req.HttpMethod == "POST" && action == Tns + "UpgradeCheck")
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.Load(req.InputStream);
-            XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
-            ns.AddNamespace("s", Soap);
-            ns.AddNamespace("t", Tns);
-            call = (XmlElement)doc.SelectSingleNode("/s:Envelope/s:Body/t:UpgradeCheck", ns);
-        }
-        Version appVersion;
-        if (call == null || !Version.TryParse(call["appVersion", Tns]?.InnerText, out appVersion))
-        {
-            Reply(ctx.Response, 500, w =>
-            {
-                w.WriteStartElement("soap", "Fault", Soap);
-                w.WriteElementString("faultcode", "soap:Client");
-                w.WriteElementString("faultstring", "Expected UpgradeCheck(appName, appVersion, deviceID) with a valid appVersion.");
-                w.WriteElementString("detail", "");
-                w.WriteEndElement();
-            });
-            Console.WriteLine("{0} {1}: fault", req.HttpMethod, req.Url.AbsolutePath);
-            return;
-        }
+        XmlDocument doc = new XmlDocument();
+        doc.Load(ctx.Request.InputStream);
+        XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+        ns.AddNamespace("s", Soap);
+        ns.AddNamespace("t", Tns);
+        XmlNode call = doc.SelectSingleNode("/s:Envelope/s:Body/t:UpgradeCheck", ns);
+        Version appVersion = new Version(call["appVersion", Tns].InnerText);
         bool newer = latest > appVersion;
-        Console.WriteLine("UpgradeCheck({0}, {1}, {2}) -> {3}", call["appName", Tns]?.InnerText,
-            appVersion, call["deviceID", Tns]?.InnerText, newer ? latest.ToString() : "null");
-        Reply(ctx.Response, 200, w =>
+        Console.WriteLine("UpgradeCheck({0}, {1}, {2}) -> {3}", call["appName", Tns].InnerText,
+            appVersion, call["deviceID", Tns].InnerText, newer ? latest.ToString() : "null");
+        Reply(ctx.Response, w =>
         {
             w.WriteStartElement("UpgradeCheckResponse", Tns);
             if (newer)
@@ -81,7 +62,7 @@ static class Program
         });
     }
 
-    static void Reply(HttpListenerResponse resp, int status, Action<XmlWriter> body)
+    static void Reply(HttpListenerResponse resp, Action<XmlWriter> body)
     {
         MemoryStream ms = new MemoryStream();
         using (XmlWriter w = XmlWriter.Create(ms, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
@@ -92,7 +73,6 @@ static class Program
             w.WriteEndElement();
             w.WriteEndElement();
         }
-        resp.StatusCode = status;
         resp.ContentType = "text/xml; charset=utf-8";
         resp.ContentLength64 = ms.Length;
         resp.OutputStream.Write(ms.GetBuffer(), 0, (int)ms.Length);
