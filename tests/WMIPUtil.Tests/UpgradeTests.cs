@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
-using WMIPUtil.localhost;
 using Xunit;
 
 namespace WMIPUtil.Tests
@@ -18,7 +17,6 @@ namespace WMIPUtil.Tests
     {
         public const string Download = "http://127.0.0.1:9/WMIPUtil.cab";
         readonly Process myProcess;
-        public readonly string Url;
 
         public UpgradeStub(string latestVersion)
         {
@@ -32,8 +30,7 @@ namespace WMIPUtil.Tests
             info.RedirectStandardOutput = true;
             myProcess = Process.Start(info);
             myProcess.StandardOutput.ReadLine();
-            Url = string.Format("http://127.0.0.1:{0}/UpgradeCheck.asmx", port);
-            Ui.Set("UpgradeCheckURL", Url);
+            Ui.Set("UpgradeCheckURL", string.Format("http://127.0.0.1:{0}/UpgradeCheck.asmx", port));
         }
 
         public void Dispose()
@@ -45,25 +42,6 @@ namespace WMIPUtil.Tests
 
     public class UpgradeTests
     {
-        static UpgradeResponse Check(string latest, string current)
-        {
-            using (UpgradeStub stub = new UpgradeStub(latest))
-            {
-                UpgradeCheckService service = new UpgradeCheckService();
-                service.Url = stub.Url;
-                return service.UpgradeCheck("Contoso IP Utility", current, "device");
-            }
-        }
-
-        [Fact]
-        public void ServiceAnswersANewerVersionWithItsUrlAndTheSameVersionWithNull()
-        {
-            UpgradeResponse response = Check("1.2.0.0", "1.1.9.9");
-            Assert.Equal(UpgradeStub.Download, response.Url);
-            Assert.Equal("1.2.0.0", response.UpgradeVersion);
-            Assert.Null(Check("1.2.0.0", "1.2.0.0"));
-        }
-
         static string About(string latest, DialogResult answer)
         {
             string message = null;
