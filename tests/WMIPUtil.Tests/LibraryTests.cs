@@ -66,10 +66,10 @@ namespace WMIPUtil.Tests
             {
                 string first = IPUtilLogger.LogFilePath;
                 string line = new string('x', 1000);
+                // File names have a resolution of one second, and each file fills within the second
+                // it was opened, so it rolls again before a new name is possible.
                 for (int file = 0; file < IPUtilSettings.LogMaxNum + 1; file++)
                 {
-                    // File names have a resolution of one second.
-                    Thread.Sleep(1100);
                     string current = IPUtilLogger.LogFilePath;
                     while (IPUtilLogger.LogFilePath == current) IPUtilLogger.Log(line);
                 }

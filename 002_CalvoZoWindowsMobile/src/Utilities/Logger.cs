@@ -7,13 +7,14 @@ namespace CalvoZo.WindowsMobile.Utilities
 
     /// <summary>
     /// Appends entries as lines to LogFilePath, and raises LogFileNotifyLength once the file has
-    /// reached NotifyLength bytes.
+    /// reached NotifyLength bytes, but not again while its own handlers run.
     /// </summary>
     public class Logger
     {
         private string myLogFilePath;
         private bool myTimestamp;
         private int myNotifyLength;
+        private bool myNotifying;
 
         public event LogFileNotifyLengthEventHandler LogFileNotifyLength;
 
@@ -45,9 +46,17 @@ namespace CalvoZo.WindowsMobile.Utilities
                 entry = string.Format("{0} {1}", DateTime.Now, entry);
             }
             File.AppendAllText(myLogFilePath, entry + System.Environment.NewLine);
-            if (myNotifyLength > 0 && LogFileNotifyLength != null && new FileInfo(myLogFilePath).Length >= myNotifyLength)
+            if (!myNotifying && myNotifyLength > 0 && LogFileNotifyLength != null && new FileInfo(myLogFilePath).Length >= myNotifyLength)
             {
-                LogFileNotifyLength();
+                myNotifying = true;
+                try
+                {
+                    LogFileNotifyLength();
+                }
+                finally
+                {
+                    myNotifying = false;
+                }
             }
         }
     }
