@@ -48,8 +48,11 @@ static class Program
         bool newer = latest > appVersion;
         Console.WriteLine("UpgradeCheck({0}, {1}, {2}) -> {3}", call["appName", Tns].InnerText,
             appVersion, call["deviceID", Tns].InnerText, newer ? latest.ToString() : "null");
-        Reply(ctx.Response, w =>
+        MemoryStream ms = new MemoryStream();
+        using (XmlWriter w = XmlWriter.Create(ms, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
         {
+            w.WriteStartElement("soap", "Envelope", Soap);
+            w.WriteStartElement("soap", "Body", Soap);
             w.WriteStartElement("UpgradeCheckResponse", Tns);
             if (newer)
             {
@@ -59,22 +62,11 @@ static class Program
                 w.WriteEndElement();
             }
             w.WriteEndElement();
-        });
-    }
-
-    static void Reply(HttpListenerResponse resp, Action<XmlWriter> body)
-    {
-        MemoryStream ms = new MemoryStream();
-        using (XmlWriter w = XmlWriter.Create(ms, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
-        {
-            w.WriteStartElement("soap", "Envelope", Soap);
-            w.WriteStartElement("soap", "Body", Soap);
-            body(w);
             w.WriteEndElement();
             w.WriteEndElement();
         }
-        resp.ContentType = "text/xml; charset=utf-8";
-        resp.ContentLength64 = ms.Length;
-        resp.OutputStream.Write(ms.GetBuffer(), 0, (int)ms.Length);
+        ctx.Response.ContentType = "text/xml; charset=utf-8";
+        ctx.Response.ContentLength64 = ms.Length;
+        ctx.Response.OutputStream.Write(ms.GetBuffer(), 0, (int)ms.Length);
     }
 }

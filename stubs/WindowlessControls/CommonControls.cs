@@ -1,6 +1,5 @@
 // A replacement for the WindowlessControls library, written from the calls that WMIPUtil makes.
 // CommonControls: hosts of a native up-down, combo box and check box, and a text link.
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading;
-using System.Windows.Forms;
 using CalvoZo.WindowsMobile;
 using CalvoZo.WindowsMobile.Utilities;
 using Xunit;

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows.Forms;
-using WindowlessControls.CommonControls;
 using Xunit;
 
 namespace WMIPUtil.Tests
