@@ -126,7 +126,8 @@ namespace WMIPUtil {
         /// <param name="e">The exception.</param>
         public static void LogException(Exception e) {
             // The heading is timestamped, but the stack trace and the chain of exception types and
-            // messages that follow are not. Inner exceptions are walked until none are left.
+            // messages that follow are not. Inner exceptions are walked until none are left, then
+            // timestamping is turned on again for the entries after.
             Logger.Timestamp = true;
             Log("Exception:");
             Logger.Timestamp = false;
@@ -139,6 +140,7 @@ namespace WMIPUtil {
                     Log("Inner Exception:");
                 }
             }
+            Logger.Timestamp = true;
         }
 
         public static Logger Logger {
