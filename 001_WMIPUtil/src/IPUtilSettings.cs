@@ -306,9 +306,15 @@ namespace WMIPUtil
                 Cursor.Hide();
                 if ( response != null )
                 {
+                    // Only a web address from the reply is opened; any other is a failed check.
+                    Uri download = new Uri( response.Url );
+                    if ( download.Scheme != Uri.UriSchemeHttp && download.Scheme != Uri.UriSchemeHttps )
+                    {
+                        throw new UriFormatException( String.Format( "The upgrade address {0} is not a web address.", response.Url ) );
+                    }
                     if ( MessageBox.Show( String.Format( "There is an application upgrade available for {0} which is running version {1}.  Would you like to upgrade to version {2} now?", "Contoso IP Utility", CurrentVersion, response.UpgradeVersion ), "CT IP Utility", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1 ) == DialogResult.Yes )
                     {
-                        WindowsMobileAPI.ShellExecute( response.Url );
+                        WindowsMobileAPI.ShellExecute( download.AbsoluteUri );
                     }
                 }
                 else if ( !silent )

@@ -18,14 +18,14 @@ namespace WMIPUtil.Tests
         public const string Download = "http://127.0.0.1:9/WMIPUtil.cab";
         readonly Process myProcess;
 
-        public UpgradeStub(string latestVersion)
+        public UpgradeStub(string latestVersion, string download = Download)
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpgradeCheck.exe");
-            ProcessStartInfo info = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} {2} {3}", exe, port, latestVersion, Download));
+            ProcessStartInfo info = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} {2} {3}", exe, port, latestVersion, download));
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             myProcess = Process.Start(info);
@@ -42,12 +42,12 @@ namespace WMIPUtil.Tests
 
     public class UpgradeTests
     {
-        static string About(string latest, DialogResult answer)
+        static string About(string latest, DialogResult answer, string download = UpgradeStub.Download)
         {
             string message = null;
             Ui.Run(() =>
             {
-                UpgradeStub stub = latest == null ? null : new UpgradeStub(latest);
+                UpgradeStub stub = latest == null ? null : new UpgradeStub(latest, download);
                 try
                 {
                     AboutForm about = new AboutForm();
@@ -70,6 +70,9 @@ namespace WMIPUtil.Tests
             Assert.StartsWith("There is an application upgrade available", About("9.0.0.0", DialogResult.Yes));
             Ui.Until(() => File.Exists(Ui.Opened));
             Assert.Equal(UpgradeStub.Download, File.ReadAllText(Ui.Opened).Trim());
+            // An offer of an address that is not a web address is not opened.
+            Assert.Contains("was unable to check for upgrades", About("9.0.0.0", DialogResult.Yes, "/tmp/WMIPUtil.cab"));
+            Assert.False(File.Exists(Ui.Opened));
         }
 
         [Fact]
