@@ -221,14 +221,14 @@ namespace WMIPUtil
 				int failure = 0;
 
 				// Each octet counts from the start address's octet only while all higher octets
-				// still equal the start, then from 0; 255 is never reached in any octet.
-				for (int one = startbytes[0]; one < 255; one++)
+				// still equal the start, then from 0, up to 255.
+				for (int one = startbytes[0]; one <= 255; one++)
 				{
-					for (int two = (one == startbytes[0]) ? startbytes[1] : 0; two < 255; two++)
+					for (int two = (one == startbytes[0]) ? startbytes[1] : 0; two <= 255; two++)
 					{
-						for (int three = (one == startbytes[0] && two == startbytes[1]) ? startbytes[2] : 0; three < 255; three++)
+						for (int three = (one == startbytes[0] && two == startbytes[1]) ? startbytes[2] : 0; three <= 255; three++)
 						{
-							for (int four = (one == startbytes[0] && two == startbytes[1] && three == startbytes[2]) ? startbytes[3] : 0; four < 255; four++)
+							for (int four = (one == startbytes[0] && two == startbytes[1] && three == startbytes[2]) ? startbytes[3] : 0; four <= 255; four++)
 							{
 								IPAddress target = IPAddress.Parse(string.Format("{0}.{1}.{2}.{3}",
 										one, two, three, four));
@@ -266,8 +266,8 @@ namespace WMIPUtil
 								Invoke(new EventHandler(PingReplyCallback), new object[] { status });
 								// Increment, break if needed.
 								count++;
-								// The sweep ends only on an exact match with the end address; if
-								// the loops never produce it, they run out instead.
+								// The sweep ends on an exact match with the end address, which
+								// the loops reach since it lies after the start.
 								if (target.Equals(endAddress))
 								{
 									string end = string.Format("Succeeded={0}, Failed={1}", success, failure);

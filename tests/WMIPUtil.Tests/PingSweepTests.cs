@@ -29,6 +29,12 @@ namespace WMIPUtil.Tests
                 Assert.Matches(@"^2 10\.78\.0\.2 RTT=\d+ TTL=63$", log[2]);
                 Assert.Equal("3 10.78.0.3 Request timed out.", log[3]);
                 Assert.Equal("Succeeded=2, Failed=1", log[4]);
+                // An end address whose last octet is 255 is swept too, and ends the sweep.
+                Ui.Field<TextBox>(form, "myStartIPTextBox").Text = "10.78.0.254";
+                Ui.Field<TextBox>(form, "myEndIPTextBox").Text = "10.78.0.255";
+                Ui.Click(form, "Ping Sweep");
+                Ui.Until(() => Ui.Log(form, "mySweepLogger").Last().StartsWith("Succeeded"));
+                Assert.StartsWith("2 10.78.0.255 ", Ui.Log(form, "mySweepLogger")[2]);
             });
         }
 
