@@ -10,10 +10,10 @@ namespace WMIPUtil
 	{
 		#region Private Fields      
 		/// <summary>
-		/// The worker thread holds this mutex for the whole run, so waiting on AsyncWaitHandle
-		/// blocks until the call and its callback have finished.
+		/// Set by the worker thread once the call and its callback have finished, so waiting on
+		/// AsyncWaitHandle blocks until then, whether the wait begins before the thread runs or after.
 		/// </summary>
-		private Mutex myMutex = new Mutex();
+		private ManualResetEvent myCompletedEvent = new ManualResetEvent(false);
         private object myInvokeObject;
 		private Thread myThread;
 		private bool myCompleted;
@@ -50,9 +50,6 @@ namespace WMIPUtil
 
 		private void ThreadMethod()
 		{
-			// Taken first, so a waiter that already holds the mutex returned by AsyncWaitHandle
-			// delays the call itself.
-			myMutex.WaitOne();
 			try
 			{
 				myAsyncState = myMethodInfo.Invoke(myInvokeObject, myArgs);
@@ -69,7 +66,7 @@ namespace WMIPUtil
 				myCompleted = true;
 				if (myCompletedHandler != null)
 				{
-					// Exceptions from the callback are swallowed so the mutex is always released.
+					// Exceptions from the callback are swallowed so the event is always set.
 					myCompletedHandler(null);
 				}
 			}
@@ -77,7 +74,7 @@ namespace WMIPUtil
 			{
 			}
 			myCompletedHandler = null;
-			myMutex.ReleaseMutex();
+			myCompletedEvent.Set();
 		}
 
 		#region IThreadAsyncResult Members
@@ -105,7 +102,7 @@ namespace WMIPUtil
 
 		public WaitHandle AsyncWaitHandle
 		{
-			get{return myMutex;}
+			get{return myCompletedEvent;}
 		}
 
 		public bool CompletedSynchronously

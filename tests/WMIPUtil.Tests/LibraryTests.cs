@@ -78,6 +78,16 @@ namespace WMIPUtil.Tests
             });
         }
 
+        [Fact]
+        public void AWaitOnAWorkerThatHasNotRunYetEndsWithItsResult()
+        {
+            ThreadWrapper worker = new ThreadWrapper(null, typeof(Math).GetMethod("Max", new[] { typeof(int), typeof(int) }), null, 2, 3);
+            worker.Start();
+            Assert.True(worker.AsyncWaitHandle.WaitOne(5000));
+            Assert.Equal(3, worker.AsyncState);
+            Assert.True(worker.IsCompleted);
+        }
+
         class Screen : WindowsMobileForm
         {
             public object Sender;
