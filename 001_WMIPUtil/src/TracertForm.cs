@@ -108,9 +108,10 @@ namespace WMIPUtil
             // The log control belongs to the UI thread, so the line is marshalled there with
             // Invoke.
             Invoke(new EventHandler(TracertInvoke), RouteOutput);
-            // Returns true to keep tracing while the menu reads "Stop"; setting it back to "Trace
-            // Route" makes the trace stop at the next hop.
-            return myTraceRouteMenuItem.Text != "Trace Route";
+            // Returns true to keep tracing while the menu reads "Stop" and this is still the trace
+            // the form last started; setting it back to "Trace Route" makes the trace stop at the
+            // next hop.
+            return myTraceRouteMenuItem.Text != "Trace Route" && myThread != null && myThread.Thread == Thread.CurrentThread;
         }
  
         private void TracertStoppedCallback(object sender, EventArgs e)
@@ -205,8 +206,8 @@ namespace WMIPUtil
             {
                 IPUtil.TraceRoute(address, maxHops, timeout, new TraceRouteHandler(TracertCallback), address);
                 // The menu text tells a user stop apart from a normal finish once TraceRoute
-                // returns.
-                if (myTraceRouteMenuItem.Text == "Trace Route")
+                // returns; a trace that a newer one replaced was stopped too.
+                if (myTraceRouteMenuItem.Text == "Trace Route" || myThread == null || myThread.Thread != Thread.CurrentThread)
                 {
                     Invoke(new EventHandler(TracertStoppedCallback));
                 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using WindowlessControls.CommonControls;
 using Xunit;
 
@@ -21,6 +22,25 @@ namespace WMIPUtil.Tests
                 Assert.Matches(@"^2 \(dst\.ipu\.test\) 10\.78\.0\.2 RTT=\d+ TTL=63$", log[2]);
                 Assert.Equal(4, log.Length);
                 Assert.True(IPUtilSettings.TraceResolveNames);
+            });
+        }
+
+        [Fact]
+        public void StopThenTraceAgainEndsTheStoppedTrace()
+        {
+            Ui.OnScreen<TracertForm>(form =>
+            {
+                // Nobody holds none.ipu.test, so the trace goes on hop after hop.
+                Ui.Field<DropdownTextControl>(form, "myHostNameDropdown").Text = "none.ipu.test";
+                Ui.Field<NumericUpDownControl>(form, "myTimeoutTextBox").Value = 300;
+                Ui.Click(form, "Trace Route");
+                Ui.Until(() => Ui.Log(form, "myTracertLogger").Length > 1);
+                Thread first = Ui.Field<ThreadWrapper>(form, "myThread").Thread;
+                Ui.Click(form, "Stop");
+                Ui.Click(form, "Trace Route");
+                Ui.Until(() => !first.IsAlive, 3);
+                Ui.Click(form, "Stop");
+                Ui.Until(() => Ui.Log(form, "myTracertLogger").Last() == "Tracert Stopped.");
             });
         }
 
