@@ -96,6 +96,8 @@ namespace WMIPUtil
 
         private void myDoneMenuItem_Click(object sender, System.EventArgs e)
         {
+            // Stops a running ping, as Stop does, before the screen closes.
+            myPingMenuItem.Text = "Ping";
             Close();
         }
 
@@ -234,7 +236,11 @@ namespace WMIPUtil
                     }
                     string log = string.Format( "{0} {1} {2}", i + 1, r != null ? r.Address : address, result );
                     Invoke( new EventHandler( PingReplyCallback ), new object[] { log } );
-                    System.Threading.Thread.Sleep( delay * 1000 );
+                    // The delay ends early once the ping is stopped or replaced.
+                    for ( int waited = 0; waited < delay * 1000 && myPingMenuItem.Text != "Ping" && myThread != null && myThread.Thread == Thread.CurrentThread; waited += 100 )
+                    {
+                        System.Threading.Thread.Sleep( 100 );
+                    }
                 }
                 string logMessage = string.Format( "Ping statistics for {0}\nPacks: Sent {1}, Rec'd = {2}, Lost = {3}", address, count, recvd, count - recvd );
                 if ( minTime != Int32.MaxValue ) 

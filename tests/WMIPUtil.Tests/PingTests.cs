@@ -36,6 +36,12 @@ namespace WMIPUtil.Tests
                 Ui.Until(() => Ui.Log(form, "myPingLogger").Length > 1);
                 Ui.Click(form, "Stop");
                 Ui.Until(() => Ui.Log(form, "myPingLogger").Last() == "Ping Stopped.");
+                // Done stops a running ping too, without waiting out its delay.
+                Ui.Field<NumericUpDownControl>(form, "myDelayTextBox").Value = 30;
+                Ui.Click(form, "Ping");
+                Ui.Until(() => Ui.Log(form, "myPingLogger").Length > 1);
+                Ui.Click(form, "Done");
+                Ui.Until(() => !Ui.Field<ThreadWrapper>(form, "myThread").Thread.IsAlive, 10);
             });
         }
 
