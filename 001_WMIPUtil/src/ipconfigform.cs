@@ -144,9 +144,13 @@ namespace WMIPUtil {
 
         /// <summary>
         /// The combo box items are added in the same order as myConfig.Adapters, so the selected
-        /// index is also the adapter index.
+        /// index is also the adapter index. A change to no selection (-1) leaves the presenter as
+        /// it is.
         /// </summary>
         private void myAdaptersComboBox_SelectedIndexChanged(object sender, EventArgs e) {
+            if (myAdaptersComboBox.SelectedIndex < 0) {
+                return;
+            }
             myIPConfigPresenter.Content = myConfig.Adapters[myAdaptersComboBox.SelectedIndex];
         }
 
@@ -207,12 +211,13 @@ namespace WMIPUtil {
 
         /// <summary>
         /// The selection is saved before RefreshIPConfig, which clears the list and resets it to 0.
-        /// It is restored afterwards so the user stays on the same adapter.
+        /// It is restored afterwards so the user stays on the same adapter. With no adapter chosen
+        /// (text typed into the list clears the choice), nothing is renewed.
         /// </summary>
         private void myRenewMenuItem_Click(object sender, EventArgs e) {
             int index = myAdaptersComboBox.SelectedIndex;
 
-            if (myConfig == null || myConfig.Adapters == null || myConfig.Adapters.Length == 0) {
+            if (myConfig == null || myConfig.Adapters == null || myConfig.Adapters.Length == 0 || index < 0) {
                 return;
             }
 

@@ -34,6 +34,9 @@ namespace WMIPUtil.Tests
             {
                 ComboBox adapters = Ui.Field<ComboBox>(form, "myAdaptersComboBox");
                 int ipu0 = adapters.Items.IndexOf("ipu0");
+                // With no adapter chosen, Renew IP renews nothing.
+                adapters.SelectedIndex = -1;
+                Assert.Empty(Ui.Click(form, "Renew IP"));
                 adapters.SelectedIndex = ipu0;
                 var messages = Ui.Click(form, "Renew All IPs");
                 Assert.Contains("IPConfig has renewed IP Settings for ipu0.", messages);
