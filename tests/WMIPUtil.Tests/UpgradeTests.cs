@@ -87,8 +87,9 @@ namespace WMIPUtil.Tests
             Assert.Contains("was unable to check for upgrades", About(null, DialogResult.OK));
             Assert.Contains("Recoverable error while upgrade checking.", File.ReadAllText(IPUtilLogger.LogFilePath));
             // The entries after the logged exception carry their timestamps again.
+            int before = File.ReadAllLines(IPUtilLogger.LogFilePath).Length;
             About(null, DialogResult.OK);
-            Assert.DoesNotContain("Recoverable error while upgrade checking.", File.ReadAllLines(IPUtilLogger.LogFilePath));
+            Assert.DoesNotContain("Recoverable error while upgrade checking.", File.ReadAllLines(IPUtilLogger.LogFilePath).Skip(before));
         }
     }
 }
