@@ -1,5 +1,5 @@
 // Stands in for the SOAP web service UpgradeCheckService (UpgradeCheck.asmx) that
-// 001_WMIPUtil/src/localhost/Reference.cs calls: SOAP 1.1, namespace http://tempuri.org/,
+// WMIPUtil/localhost/Reference.cs calls: SOAP 1.1, namespace http://tempuri.org/,
 // action http://tempuri.org/UpgradeCheck, document/literal, wrapped.
 // Usage: UpgradeCheck.exe PORT LATESTVERSION DOWNLOADURL  (listens on 127.0.0.1:PORT, any path)
 using System;
