@@ -73,9 +73,9 @@ namespace WMIPUtil
             else
             {
                 RouteOutput = string.Format("{0} RTT={1} TTL={2}", reply.Address, reply.RoundTripTime, reply.TimeToLive);
-                // Status codes other than success and 11013 are appended to the line; 11013 is
-                // left out like success.
-                if (reply.Status != PingStatus.IP_SUCCESS && (int)reply.Status != 11013)
+                // Status codes other than success and IP_TTL_EXPIRED_TRANSIT are appended to the
+                // line; IP_TTL_EXPIRED_TRANSIT is left out like success.
+                if (reply.Status != PingStatus.IP_SUCCESS && reply.Status != PingStatus.IP_TTL_EXPIRED_TRANSIT)
                 {
                     RouteOutput = string.Format("{0} {1}", RouteOutput, reply.Status);
                 }
@@ -235,7 +235,7 @@ namespace WMIPUtil
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
-            ((WindowlessControl)myHost.Control).Margin = new Thickness(4, 4, 4, 4);
+            myHost.Control.Margin = new Thickness(4, 4, 4, 4);
             myResolveCheckBox.CheckedChanged += new CheckedChangedEventHandler(myResolveCheckBox_CheckStateChanged);
             string[] names = IPUtilSettings.HostNames;
             // With no saved hosts a default host is used so the field is never empty.
