@@ -33,9 +33,8 @@ namespace WMIPUtil
             Controls.Add( overlay );
             myScrollHost.Control.Controls.Add( myItemsControl );
 
-            IWindowlessControl f = overlay;
             FitHeightControl = overlay;
-            FitWidthControl = f;
+            FitWidthControl = overlay;
         }
 
         public void Log( string entry )

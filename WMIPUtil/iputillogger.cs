@@ -33,11 +33,7 @@ namespace WMIPUtil {
         }
 
         private static void DeleteExtraLogFiles() {
-            DirectoryInfo dir;
-            string path;
-
-            path = IPUtilSettings.LogFolderLocation;
-            dir = Directory.CreateDirectory(path);
+            DirectoryInfo dir = Directory.CreateDirectory(IPUtilSettings.LogFolderLocation);
 
             try {
                 FileInfo[] files = dir.GetFiles();
