@@ -30,8 +30,8 @@ namespace WMIPUtil
             myEula.Text = Resources.EULA;
 
             VerticalStackPanelHost acceptHost = new VerticalStackPanelHost();
-            WindowlessLabel iAccpt = new WindowlessLabel("I Accept");
-            iAccpt.Margin = new Thickness(4, 0, 0, 0);
+            WindowlessLabel iAcceptLabel = new WindowlessLabel("I Accept");
+            iAcceptLabel.Margin = new Thickness(4, 0, 0, 0);
             acceptHost.Control.Controls.Add(myEula);
             this.myHost.Control.Margin = new Thickness(4, 4, 4, 4);
             this.myHost.Control.Controls.Add(acceptHost);

@@ -53,13 +53,13 @@ namespace WMIPUtil
             myDelayTextBox.Value = IPUtilSettings.PingDelay;
             myTimeoutTextBox.Value = IPUtilSettings.PingTimeout;
 
-            VerticalStackPanelHost v = new VerticalStackPanelHost();
-            WindowlessLabel l = new WindowlessLabel( "Hostname/IP:" );
-            v.Control.Controls.Add( l );
-            v.Control.Controls.Add( myHostNameDropdown );
+            VerticalStackPanelHost panelHost = new VerticalStackPanelHost();
+            WindowlessLabel hostNameLabel = new WindowlessLabel( "Hostname/IP:" );
+            panelHost.Control.Controls.Add( hostNameLabel );
+            panelHost.Control.Controls.Add( myHostNameDropdown );
 
-            WrapPanel w = new WrapPanel();
-            w.Margin = new Thickness( 0, 2, 0, 2 );
+            WrapPanel settingsPanel = new WrapPanel();
+            settingsPanel.Margin = new Thickness( 0, 2, 0, 2 );
             StackPanel layout1 = new StackPanel();
             layout1.Margin = new Thickness( 0, 0, 10, 0 );
             layout1.Controls.Add( CreatePrefixedTextBox( mySizeTextBox, "Size" ) );
@@ -67,16 +67,16 @@ namespace WMIPUtil
             StackPanel layout2 = new StackPanel();
             layout2.Controls.Add( CreatePrefixedTextBox( myDelayTextBox, "Delay (sec)" ) );
             layout2.Controls.Add( CreatePrefixedTextBox( myTimeoutTextBox, "Timeout" ) );
-            w.Controls.Add( layout1 );
-            w.Controls.Add( layout2 );
-            v.Control.Controls.Add( w );
-            v.Layout = new DockLayout( new LayoutMeasurement( 0.0, LayoutUnit.Ratio ), DockStyle.Top );
+            settingsPanel.Controls.Add( layout1 );
+            settingsPanel.Controls.Add( layout2 );
+            panelHost.Control.Controls.Add( settingsPanel );
+            panelHost.Layout = new DockLayout( new LayoutMeasurement( 0.0, LayoutUnit.Ratio ), DockStyle.Top );
             
 
             myPingLogger.HorizontalAlignment = HorizontalAlignment.Stretch;
             myPingLogger.VerticalAlignment = VerticalAlignment.Stretch;
             myPingLogger.Layout = new DockLayout( new LayoutMeasurement( 1.0, LayoutUnit.Ratio ), DockStyle.Top ); 
-            myHost.Control.Controls.Add( v );
+            myHost.Control.Controls.Add( panelHost );
             myHost.Control.Controls.Add( myPingLogger );
 
             WindowlessControlHost.WindowlessHookCommonControlKeyEvents( this );
@@ -239,7 +239,7 @@ namespace WMIPUtil
                     // The delay ends early once the ping is stopped or replaced.
                     for ( int waited = 0; waited < delay * 1000 && myPingMenuItem.Text != "Ping" && myThread != null && myThread.Thread == Thread.CurrentThread; waited += 100 )
                     {
-                        System.Threading.Thread.Sleep( 100 );
+                        Thread.Sleep( 100 );
                     }
                 }
                 string logMessage = string.Format( "Ping statistics for {0}\nPacks: Sent {1}, Rec'd = {2}, Lost = {3}", address, count, recvd, count - recvd );
