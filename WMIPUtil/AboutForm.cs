@@ -66,7 +66,7 @@ namespace WMIPUtil
             this.mainMenu1 = new MainMenu();
             this.myHost = new VerticalStackPanelHost();
             this.myDoneMenuItem = new MenuItem();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.mainMenu1.MenuItems.Add(this.myDoneMenuItem);
             this.myHost.BackColor = Color.White;
             this.myHost.Dock = DockStyle.Fill;
@@ -84,15 +84,15 @@ namespace WMIPUtil
             this.myHost.VerticalAlignment = WindowlessControls.VerticalAlignment.Top;
             this.myDoneMenuItem.Text = "Done";
             this.myDoneMenuItem.Click += new EventHandler(this.myDoneMenuItem_Click);
-            base.AutoScaleDimensions = new SizeF(96f, 96f);
-            base.AutoScaleMode = AutoScaleMode.Dpi;
+            this.AutoScaleDimensions = new SizeF(96f, 96f);
+            this.AutoScaleMode = AutoScaleMode.Dpi;
             this.AutoScroll = true;
             this.ClientSize = new Size(240, 268);
-            base.Controls.Add(this.myHost);
-            base.Menu = this.mainMenu1;
-            base.Name = "AboutForm";
+            this.Controls.Add(this.myHost);
+            this.Menu = this.mainMenu1;
+            this.Name = "AboutForm";
             this.Text = "About";
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
     }
 }

@@ -80,7 +80,7 @@ namespace WMIPUtil
             this.myAcceptMenuItem = new MenuItem();
             this.myDeclineMenuItem = new MenuItem();
             this.myHost = new VerticalStackPanelHost();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.mainMenu1.MenuItems.Add(this.myAcceptMenuItem);
             this.mainMenu1.MenuItems.Add(this.myDeclineMenuItem);
             this.myAcceptMenuItem.Text = "Accept";
@@ -94,15 +94,15 @@ namespace WMIPUtil
             this.myHost.Size = new Size(176, 180);
             this.myHost.TabIndex = 0;
             this.myHost.Text = "verticalStackPanelHost1";
-            base.AutoScaleDimensions = new SizeF(96f, 96f);
-            base.AutoScaleMode = AutoScaleMode.Dpi;
+            this.AutoScaleDimensions = new SizeF(96f, 96f);
+            this.AutoScaleMode = AutoScaleMode.Dpi;
             this.AutoScroll = true;
             this.ClientSize = new Size(176, 180);
-            base.Controls.Add(this.myHost);
-            base.Menu = this.mainMenu1;
-            base.Name = "EULAForm";
+            this.Controls.Add(this.myHost);
+            this.Menu = this.mainMenu1;
+            this.Name = "EULAForm";
             this.Text = "License Agreement";
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
     }
 }

@@ -20,8 +20,6 @@ namespace WMIPUtil {
 		private System.Windows.Forms.Timer myTimer;
 		#endregion
 
-		#region Data Structures
-
 		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
@@ -83,5 +81,4 @@ namespace WMIPUtil {
 
 		#endregion
 	}
-	#endregion
 }

@@ -6,8 +6,6 @@ namespace WMIPUtil.Properties {
 	using System.Runtime.CompilerServices;
 
 
-	#region ReSharper disable Class can be made static
-
 	[DebuggerNonUserCode()]
 	[CompilerGenerated()]
 	internal class Resources
@@ -29,7 +27,7 @@ namespace WMIPUtil.Properties {
 		{
 			get
 			{
-				if ((object)(resourceMan) == null)
+				if (resourceMan == null)
 				{
 					resourceMan = new System.Resources.ResourceManager("WMIPUtil.Properties.Resources", typeof(Resources).Assembly);
 				}
@@ -62,6 +60,4 @@ namespace WMIPUtil.Properties {
 			}
 		}
 	}
-
-	#endregion
 }
