@@ -92,7 +92,7 @@ namespace CalvoZo.WindowsMobile
                     return null;
                 }
 
-                // deserialize the confituration
+                // deserialize the configuration
                 string ipConfigXml = Marshal.PtrToStringUni(ipConfigBuffer);
                 XmlSerializer serializer = new XmlSerializer(typeof(IPConfig));
                 serializer.UnknownElement += new XmlElementEventHandler(Serializer_UnknownElement);
