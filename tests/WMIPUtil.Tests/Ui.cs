@@ -27,9 +27,9 @@ namespace WMIPUtil.Tests
         static Ui()
         {
             Directory.CreateDirectory(Dir);
-            // The desktop's opener records what it was asked to open.
+            // The desktop's opener records what it was asked to open, in a file that appears whole.
             string opener = Path.Combine(Dir, "xdg-open");
-            File.WriteAllText(opener, "#!/bin/sh\necho \"$1\" >> '" + Opened + "'\n");
+            File.WriteAllText(opener, "#!/bin/sh\necho \"$1\" > '" + Opened + ".part' && mv '" + Opened + ".part' '" + Opened + "'\n");
             Process.Start("chmod", "+x " + opener).WaitForExit();
             System.Environment.SetEnvironmentVariable("PATH", Dir + ":" + System.Environment.GetEnvironmentVariable("PATH"));
             Thread thread = new Thread(() => { foreach (Action a in queue.GetConsumingEnumerable()) a(); });
