@@ -33,7 +33,7 @@ namespace WindowlessControls
 		DockLayout myLayout;
 		HorizontalAlignment myHorizontal = HorizontalAlignment.Stretch;
 		VerticalAlignment myVertical = VerticalAlignment.Stretch;
-		bool myVisible = true, myAutoScroll, myFocusable, myInLayout, myBarShown;
+		bool myVisible = true, myAutoScroll, myInLayout, myBarShown;
 		Size myDesired;
 		Rectangle myBounds;
 		int mySuspend, myScroll, myContentHeight;
@@ -45,7 +45,6 @@ namespace WindowlessControls
 			SetStyle(ControlStyles.SupportsTransparentBackColor | ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.ResizeRedraw, true);
 			SetStyle(ControlStyles.Selectable, false);
 			TabStop = false;
-			Orientation = Orientation.Vertical;
 		}
 
 		internal WindowlessControlHost(WinControl native, bool keepHeight, bool keepWidth) : this()
@@ -114,17 +113,7 @@ namespace WindowlessControls
 		public bool NeedsMeasure { get; set; }
 		public bool DoubleBuffer { get { return DoubleBuffered; } set { DoubleBuffered = value; } }
 		public bool AutoScroll { get { return myAutoScroll; } set { myAutoScroll = value; Remeasure(); } }
-
-		public bool Focusable
-		{
-			get { return myFocusable; }
-			set
-			{
-				myFocusable = value;
-				SetStyle(ControlStyles.Selectable, value);
-				TabStop = value;
-			}
-		}
+		public bool Focusable { get; set; }
 
 		WindowlessControlCollection IWindowlessControl.Controls { get { return myChildren; } }
 		IWindowlessControl IWindowlessControl.Parent { get { return myParent; } set { myParent = value; } }
@@ -176,16 +165,12 @@ namespace WindowlessControls
 		public void Remeasure()
 		{
 			WindowlessControlHost top = this;
-			bool suspended = mySuspend > 0;
 			for (IWindowlessControl p = myParent; p != null; p = p.Parent)
 			{
-				WindowlessControlHost h = p as WindowlessControlHost;
-				if (h == null) continue;
-				top = h;
-				suspended |= h.mySuspend > 0;
+				if (p is WindowlessControlHost) top = (WindowlessControlHost)p;
 			}
 			top.NeedsMeasure = true;
-			if (!suspended) top.LayoutTree();
+			if (!Suspended()) top.LayoutTree();
 		}
 
 		bool Suspended()
@@ -328,26 +313,6 @@ namespace WindowlessControls
 			if (Control == null) return;
 			e.Graphics.TranslateTransform(0, -myScroll);
 			Control.Paint(e.Graphics);
-		}
-
-		protected override void OnMouseDown(MouseEventArgs e)
-		{
-			base.OnMouseDown(e);
-			if (myFocusable) Focus();
-		}
-
-		protected override void OnLostFocus(EventArgs e)
-		{
-			base.OnLostFocus(e);
-			Deselect(Control);
-		}
-
-		static void Deselect(IWindowlessControl c)
-		{
-			if (c == null || c is WindowlessControlHost) return;
-			ItemsControl items = c as ItemsControl;
-			if (items != null && items.DeselectOnFocusLost) items.SelectedIndex = -1;
-			foreach (IWindowlessControl child in c.Controls) Deselect(child);
 		}
 	}
 

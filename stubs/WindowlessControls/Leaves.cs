@@ -295,12 +295,6 @@ namespace WindowlessControls
 				myOwner.Removed(index);
 			}
 
-			protected override void SetItem(int index, object item)
-			{
-				RemoveItem(index);
-				InsertItem(index, item);
-			}
-
 			protected override void ClearItems()
 			{
 				base.ClearItems();
